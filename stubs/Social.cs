@@ -1,0 +1,35 @@
+// Stand-in for Unity's social API (UnityEngine.Social, UnityEngine.SocialPlatforms): every call
+// goes to the active platform, which the Google Play Games stand-in becomes when activated.
+using System;
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface ILocalUser
+    {
+        bool authenticated { get; }
+        void Authenticate(Action<bool> callback);
+    }
+
+    public interface ISocialPlatform
+    {
+        ILocalUser localUser { get; }
+        void ReportProgress(string achievementID, double progress, Action<bool> callback);
+        void ReportScore(long score, string board, Action<bool> callback);
+        void ShowAchievementsUI();
+        void ShowLeaderboardUI();
+    }
+}
+
+namespace UnityEngine
+{
+    public static class Social
+    {
+        public static SocialPlatforms.ISocialPlatform Active { get; set; }
+        public static SocialPlatforms.ILocalUser localUser { get { return Active.localUser; } }
+
+        public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
+        public static void ReportScore(long score, string board, Action<bool> callback) { Active.ReportScore(score, board, callback); }
+        public static void ShowAchievementsUI() { Active.ShowAchievementsUI(); }
+        public static void ShowLeaderboardUI() { Active.ShowLeaderboardUI(); }
+    }
+}
