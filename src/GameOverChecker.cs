@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class GameOverChecker : MonoBehaviour
+{
+	private void OnTriggerEnter2D(Collider2D other)
+	{
+		// The ball has left the tower: the camera stops, and EndChecker ends the round.
+		if (other.gameObject.layer == 9)
+		{
+			SingletonBehaviour<GameManager>.Instance.GameOver();
+		}
+	}
+}

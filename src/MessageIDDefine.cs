@@ -1,0 +1,8 @@
+public class MessageIDDefine
+{
+    public enum Type
+    {
+        LangChange,
+        ChangeStar,
+    }
+}

@@ -1,0 +1,12 @@
+public class SixPopup : ViewBase
+{
+    public void Open()
+    {
+        gameObject.SetActive(true);
+    }
+
+    public override void OnBackProgress()
+    {
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class ViewBase : MonoBehaviour
+{
+    public abstract void OnBackProgress();
+}
