@@ -97,7 +97,9 @@ namespace Example
                     next = at + 3;
                     return Block(words, at + 1).GetComponentInChildren<Collider2D>(true);
                 default:
-                    return GameObject.Find(words[at]).GetComponent<Collider2D>();
+                    var go = GameObject.Find(words[at]);
+                    if (go == null) throw new ArgumentException("no active object " + words[at]);
+                    return go.GetComponent<Collider2D>();
             }
         }
 

@@ -17,6 +17,7 @@ namespace Example
             Scenes.Register();
             SceneManager.LoadSceneAsync(args.Length > 0 ? args[0] : "main");
             Engine.Step();
+            Engine.Step();
             Console.WriteLine(Player.Show());
 
             string line;
@@ -28,7 +29,7 @@ namespace Example
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("error: " + e);
+                    Console.WriteLine("error: " + e.Message);
                 }
             }
         }
