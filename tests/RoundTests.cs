@@ -62,6 +62,22 @@ public class RoundTests : GameTest
     }
 
     [Fact]
+    public void TheComboScoreRisesByBandsAndCapsAtForty()
+    {
+        var combos = new[] { 0, 5, 6, 10, 11, 14, 15, 99 };
+        Assert.Equal(new[] { 5, 10, 12, 20, 23, 32, 40, 40 }, combos.Select(BlockItem.GetComboScore));
+    }
+
+    [Fact]
+    public void TheColourParserTakesSixHexDigitsOnly()
+    {
+        Assert.Equal(GameManager.Parse("#FF8000").ToString(), GameManager.Parse("0xFF8000").ToString());
+        Assert.Equal(new Color(1, 128 / 255f, 0).ToString(), GameManager.Parse("FF8000").ToString());
+        Assert.Throws<System.Exception>(() => GameManager.Parse("#FFF"));
+        Assert.Throws<System.FormatException>(() => GameManager.Parse("GG0000"));
+    }
+
+    [Fact]
     public void PianoNotesBounceBetweenTheEnds()
     {
         Play();
