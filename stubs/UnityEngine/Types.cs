@@ -14,13 +14,11 @@ namespace UnityEngine
 
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-        public static Vector2 zero { get { return new Vector2(0, 0); } }
         public float sqrMagnitude { get { return x * x + y * y; } }
 
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-        public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
     }
 
     public struct Vector3
@@ -41,8 +39,6 @@ namespace UnityEngine
             var d = a - b;
             return (float)Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
         }
-
-        public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
     }
 
     public struct Quaternion
