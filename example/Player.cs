@@ -36,7 +36,7 @@ namespace Example
                 case "enter":
                     int next;
                     var trigger = Collider(words, 1, out next);
-                    var other = next < words.Length ? Collider(words, next, out next) : Collider(new[] { "ball" }, 0, out next);
+                    var other = next < words.Length ? Collider(words, next, out next) : Game().Ball.GetComponent<Collider2D>();
                     Engine.Enter(trigger, other);
                     done = string.Format("{0} entered {1}", other.name, trigger.name);
                     break;
