@@ -51,6 +51,7 @@ namespace Example
             game.boost50Btn = Add<Button>("Boost50", canvas.transform);
             game.boostHalfBestBtn = Add<Button>("BoostHalfBest", canvas.transform);
             game.noAdsBtn = Add<Button>("NoAds", canvas.transform);
+            Add<Button>("Quit", canvas.transform).onClick.AddListener(game.OnBackProgress);
 
             game.adImage = Add<Image>("AdImage", canvas.transform);
             game.adImage.rectTransform.sizeDelta = new Vector2(720, 120);

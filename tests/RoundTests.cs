@@ -346,14 +346,14 @@ public class RoundTests : GameTest
         var game = Play();
         bool quit = false;
         Application.quitting += () => quit = true;
-        game.OnBackProgress();
+        Do("click Quit");
         Assert.Equal("Quit", GameObject.Find("PopupTitle").GetComponent<Text>().text);
         Assert.Equal("Exit Game?", GameObject.Find("PopupContent").GetComponent<Text>().text);
         Assert.Equal(79, GameObject.Find("OK").transform.localPosition.x);
         Assert.Equal(-79, GameObject.Find("Cancel").transform.localPosition.x);
         Do("click Cancel");
         Assert.False(game.CommonPopup.gameObject.activeSelf || quit);
-        game.OnBackProgress();
+        Do("click Quit");
         Do("click OK");
         Assert.True(quit);
     }
