@@ -180,8 +180,8 @@ public class JsonUtil
 
             System.Type subType = fieldInfo.FieldType;
 
-            // 멤버가 원시 타입일 경우
-            if (subType.IsPrimitive)
+            // 멤버가 원시 타입이나 문자열일 경우
+            if (subType.IsPrimitive || subType == typeof(string))
             {
                 object value = System.Convert.ChangeType(root[fieldInfo.Name].ToString(), fieldInfo.FieldType);
 
