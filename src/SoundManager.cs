@@ -241,6 +241,7 @@ public class SoundManager : SingletonBehaviour<SoundManager>
         m_oBGMAudio = m_oBGMRoot.GetComponent<AudioSource>();
 
         InitFXPool();
+        gs_fBaseVol = m_fBaseVol;
 
         m_oOnceListEnumer = m_listOnceFXAudios.GetEnumerator();
 
