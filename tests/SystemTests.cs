@@ -16,6 +16,8 @@ public class SystemTests : GameTest
     public void SoundsPlayInTurnLoopAndStop()
     {
         Load("main");
+        Assert.Equal(0.5f, Sources(0)[0].volume);
+        Assert.Equal(0.5f, Sources(1)[0].volume);
         for (int i = 0; i < 6; i++) Sound.PlaySound(SoundManager.SoundType.FX, "piano_" + i);
         var once = Sources(1);
         Assert.Equal(new[] { "piano_5", "piano_1", "piano_2", "piano_3", "piano_4" }, once.Select(s => s.clip.name));
@@ -129,8 +131,8 @@ public class SystemTests : GameTest
         Assert.Equal(record.numbers, copy.numbers);
 
         var loaded = new Record();
-        Assert.True(JsonUtil.Load(loaded, JsonMapper.ToObject("{\"count\": 2, \"children\": [{\"count\": 7}], \"inner\": {\"big\": 9}}")));
-        Assert.Equal((2, 7, 9L), (loaded.count, loaded.children[0].count, loaded.inner.big));
+        Assert.True(JsonUtil.Load(loaded, JsonMapper.ToObject("{\"count\": 2, \"label\": \"b\", \"children\": [{\"count\": 7}], \"inner\": {\"big\": 9}}")));
+        Assert.Equal((2, "b", 7, 9L), (loaded.count, loaded.label, loaded.children[0].count, loaded.inner.big));
         Assert.False(JsonUtil.Load(loaded, JsonMapper.ToObject("[1]")));
 
         string text;
