@@ -7,7 +7,8 @@ public class DelayDestroyer : MonoBehaviour
     private void OnEnable()
     {
         // The object goes back to the pool after delay seconds, counted again on each re-enable
-        // from the pool.
+        // from the pool; a call still pending from an earlier enable is dropped.
+        CancelInvoke("DelayDestroy");
         Invoke("DelayDestroy", delay);
     }
 

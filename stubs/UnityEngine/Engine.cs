@@ -39,6 +39,7 @@ namespace UnityEngine
             public float due;
             public float repeat;
             public Action action;
+            public string method;
         }
 
         /// <summary>One frame: FixedUpdate, Update, coroutines, Invoke, tweens, end of frame,
@@ -247,9 +248,14 @@ namespace UnityEngine
             }
         }
 
-        internal static void Schedule(Object owner, float delay, float repeat, Action action)
+        internal static void Schedule(Object owner, float delay, float repeat, Action action, string method = null)
         {
-            timers.Add(new Timer { owner = owner, due = Time.time + delay, repeat = repeat, action = action });
+            timers.Add(new Timer { owner = owner, due = Time.time + delay, repeat = repeat, action = action, method = method });
+        }
+
+        internal static void Cancel(Object owner, string method)
+        {
+            timers.RemoveAll(t => t.owner == owner && t.method == method);
         }
     }
 

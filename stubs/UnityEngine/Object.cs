@@ -255,8 +255,10 @@ namespace UnityEngine
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
-            Engine.Schedule(this, time, repeatRate, () => Engine.Send(this, methodName));
+            Engine.Schedule(this, time, repeatRate, () => Engine.Send(this, methodName), methodName);
         }
+
+        public void CancelInvoke(string methodName) { Engine.Cancel(this, methodName); }
     }
 
     public class Coroutine { }
