@@ -28,8 +28,8 @@ public class BlockItem : MonoBehaviour, IPointerDownHandler
 
     private void OnCollisionEnter2D(Collision2D coll)
     {
-        // Only hard hits against layer 9 spawn a particle, and only at the first contact point.
-        if (coll.relativeVelocity.sqrMagnitude > 50 && coll.gameObject.layer == 9)
+        // Only hard hits by the ball spawn a particle, and only at the first contact point.
+        if (coll.relativeVelocity.sqrMagnitude > 50 && coll.gameObject.layer == GameManager.BallLayer)
         {
             foreach (var contactPoint2D in coll.contacts)
             {

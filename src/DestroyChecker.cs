@@ -11,7 +11,7 @@ public class DestroyChecker : MonoBehaviour
 		{
 			component.Dead();
 		}
-		else if (other.gameObject.layer == 9)
+		else if (other.gameObject.layer == GameManager.BallLayer)
 		{
 			other.gameObject.SetActive(false);
 		}

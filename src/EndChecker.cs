@@ -4,8 +4,8 @@ public class EndChecker : MonoBehaviour
 {
 	private void OnTriggerEnter2D(Collider2D other)
 	{
-		// Only layer 9 colliders end the round; anything else passing through is ignored.
-		if (other.gameObject.layer == 9)
+		// Only the ball's layer ends the round; anything else passing through is ignored.
+		if (other.gameObject.layer == GameManager.BallLayer)
 		{
 			SingletonBehaviour<GameManager>.Instance.GameOverProcess();
 		}
