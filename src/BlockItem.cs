@@ -126,22 +126,22 @@ public class BlockItem : MonoBehaviour, IPointerDownHandler
             return;
         }
 
-        var pos = (Vector3) GetComponent<Rigidbody2D>().worldCenterOfMass;
+        var pos = GetComponent<Rigidbody2D>().worldCenterOfMass;
         DeadWithEffect(pos);
     }
 
     private void DeadWithEffect(Vector3 deadEffectPos)
     {
         var score = GetComboScore(ComboCnt);
-        var localPos = (Vector3) GetComponent<Rigidbody2D>().worldCenterOfMass;
+        var worldPos = GetComponent<Rigidbody2D>().worldCenterOfMass;
         var item =
             SingletonBehaviour<ObjectPoolManager>.Instance.SpwanObject<ScoreItem>(
                 SingletonBehaviour<GameManager>.Instance.ScoreItemPrefab,
                 SingletonBehaviour<GameManager>.Instance.ScoreItemPosition,
-                localPos);
+                worldPos);
 
 
-        item.transform.position = localPos;
+        item.transform.position = worldPos;
         // The item is placed at the world position before it is reparented. Z is then zeroed so it
         // sits on the UI plane.
         item.transform.SetParent(SingletonBehaviour<GameManager>.Instance.ScoreItemPosition);

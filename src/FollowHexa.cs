@@ -22,7 +22,7 @@ public class FollowHexa : MonoBehaviour
         {
             // Follows only the ball's height, staying 8.2 units below it with x and z pinned to
             // zero.
-            base.transform.position = new Vector3(0, hexa.transform.position.y - 8.2f, 0);
+            transform.position = new Vector3(0, hexa.transform.position.y - 8.2f, 0);
         }
     }
 }
