@@ -322,8 +322,7 @@ public class GameManager : SingletonBehaviour<GameManager>
         }
 
         // "Score" 텍스트 보여주기.
-        var scoreTexSetActive = this.ScoreText.gameObject.activeSelf;
-        if (scoreTexSetActive == false)
+        if (!this.ScoreText.gameObject.activeSelf)
         {
             this.ScoreText.gameObject.SetActive(true);
         }
@@ -372,8 +371,8 @@ public class GameManager : SingletonBehaviour<GameManager>
 
             var rigid2Ds = newblock.GetComponentsInChildren<Rigidbody2D>();            
             // All() is used only to run the assignment on every body; the lambda's result is the
-            // assigned false, so All stops after the first body. Only the first Rigidbody2D found
-            // is made kinematic here.
+            // assigned true, so All goes on to the last body and every Rigidbody2D is made
+            // kinematic here.
             rigid2Ds.All(e => e.isKinematic = true);
 
             newblock.transform.SetParent(BlockSpace.transform);
@@ -438,10 +437,10 @@ public class GameManager : SingletonBehaviour<GameManager>
             if (SingletonBehaviour<GameManager>.Instance.UseStar(200))
             {
                 this.UnhideBoost();
-                int halfScore = SingletonBehaviour<TotalManager>.Instance.GetBestScore();
+                int bestScore = SingletonBehaviour<TotalManager>.Instance.GetBestScore();
                 // The boost target is half of the stored best score, using integer division, so a
                 // best of 901 gives 450.
-                StartCoroutine(Boost(halfScore / 2));
+                StartCoroutine(Boost(bestScore / 2));
             }
             else
             {
@@ -1028,8 +1027,8 @@ public class GameManager : SingletonBehaviour<GameManager>
             BlockSet newblock = Instantiate<BlockSet>(set[Random.Range(0, set.Count)]);
 
             var rigid2Ds = newblock.GetComponentsInChildren<Rigidbody2D>();
-            // As in StartGame, All() halts once the lambda returns the assigned false, so only the
-            // first Rigidbody2D of the new set becomes kinematic.
+            // As in StartGame, the lambda returns the assigned true, so All() makes every
+            // Rigidbody2D of the new set kinematic.
             rigid2Ds.All(e => e.isKinematic = true);
                 
             newblock.transform.SetParent(BlockSpace.transform);
@@ -1050,13 +1049,12 @@ public class GameManager : SingletonBehaviour<GameManager>
     Vector2 startingPosition = new Vector2(-198, 0);
     public void RearrangeLineItem(LineItem item)
     {
-        var targetItem = item;
         lstLine.Remove(item);
 
         // A recycled line moves lineCnt slots forward, so with 8 lines the item in slot 3 moves to
         // slot 11 and the lines keep rotating.
-        targetItem.SetPosition(targetItem.position + lineCnt);
-        lstLine.Add(targetItem);
+        item.SetPosition(item.position + lineCnt);
+        lstLine.Add(item);
     }
 
 }
