@@ -173,16 +173,14 @@ public class SoundManager : SingletonBehaviour<SoundManager>
 
     public void PlaySound(SoundType _eType, string _strSoundName, bool _bLoopFX = false)
     {
-        string _strClipName = _strSoundName;
-
         if (_eType == SoundType.BGM)
-            PlayBGM(_strClipName);
+            PlayBGM(_strSoundName);
         else if (_eType == SoundType.FX)
         {
             if (_bLoopFX)
-                PlayFXLoop(_strClipName);
+                PlayFXLoop(_strSoundName);
             else
-                PlayFXOnce(_strClipName);
+                PlayFXOnce(_strSoundName);
         }
         else
             Debug.Log("CSoundManager.cs: PlaySound() -> Invalid Type.");
@@ -212,13 +210,12 @@ public class SoundManager : SingletonBehaviour<SoundManager>
     {
         List<AudioSource> _ListTargetAudios = _bIsLoopSound ? m_listLoopFXAudios : m_listOnceFXAudios;
 
-        string _strClipName = _strName;
         for (int i = 0; i < _ListTargetAudios.Count; ++i)
         {
             if (_ListTargetAudios[i].clip == null)
                 continue;
 
-            if (_ListTargetAudios[i].clip.name.Equals(_strClipName))
+            if (_ListTargetAudios[i].clip.name.Equals(_strName))
                 _ListTargetAudios[i].Stop();
         }
     }
